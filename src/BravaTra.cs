@@ -812,7 +812,7 @@ namespace RenlaNix
                                     }
                                     else if (_KPI == KPITypes.Gauge)
                                     {
-                                        lit += "<div class='AEBGpanel'><div class='AEBGchart'><div class='percentage' data-percent='73'><span class='AEBGvalue'></span>%</div>";
+                                        lit += "<div class='AEBGpanel'><div class='AEBGchart'><div class='percentage' data-percent='" + Math.Round(val5 / vmax * 100).ToString(CultureInfo.InvariantCulture) + "'><span class='AEBGvalue'></span>%</div>";
                                         if (!string.IsNullOrEmpty(_Caption))
                                         {
                                             lit += "<div class='AEBGlabel'>" + _Caption + "</div>";
