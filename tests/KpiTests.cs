@@ -29,6 +29,9 @@ namespace RenlaNix.Tests
             Assert.Contains("<td class=AEBGgoal>Ziel:</td><td class=AEBGgoalvalue align=right>80.00</td>", rows);
             Assert.Contains("<td class=AEBGactual style='font-size:10pt'>Ist:</td>", rows);
             Assert.Contains("color:#dd9900'><strong>60.00</strong>", rows);
+
+            string text = Site.Farm16.Render("KPI='KPI' ListName='Sales' ActField='Amount' RangeValues='50,90' Localization='=On track|Watch|Behind'");
+            Assert.Contains("</td><td>Watch</td></tr></table>", text);
         }
 
         [Fact]

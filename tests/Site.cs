@@ -17,7 +17,8 @@ namespace RenlaNix.Tests
         const string Markup = "<%@ Page Language='C#' %>\n"
             + "<%@ Register TagPrefix='rn' Namespace='RenlaNix' Assembly='RenlaNix' %>\n"
             + "<%@ Register TagPrefix='zone' Namespace='RenlaNix.Example' Assembly='RenlaNix.Example' %>\n"
-            + "<form runat='server'><zone:PartZone runat='server'><rn:BravaTra runat='server' ID='Part' {0} /></zone:PartZone></form>";
+            + "<form runat='server'><zone:PartZone runat='server'><rn:BravaTra runat='server' ID='Part' ATTRIBUTES /></zone:PartZone></form>\n"
+            + "<script runat='server'>CODE</script>";
 
         readonly string folder;
         readonly Runner host;
@@ -42,11 +43,12 @@ namespace RenlaNix.Tests
             host = Runner.Host(folder);
         }
 
-        // The HTML of a page holding one BravaTra with these attributes.
-        public string Render(string attributes, string query = "")
+        // The HTML of a page holding one BravaTra with these attributes, and this server code
+        // (Mono's page compiler can't set a DateTime property from markup).
+        public string Render(string attributes, string query = "", string code = "")
         {
             string page = "page" + (++pages) + ".aspx";
-            File.WriteAllText(Path.Combine(folder, page), string.Format(Markup, attributes));
+            File.WriteAllText(Path.Combine(folder, page), Markup.Replace("ATTRIBUTES", attributes).Replace("CODE", code));
             return host.Get(page, query);
         }
 
