@@ -572,11 +572,13 @@ namespace RenlaNix
                             foreach (SPListItem itm in itmc)
                             {
                                 cnt++;
-                                if (!string.IsNullOrEmpty(_ActField))
+                                val = 0;
+                                val2 = 0;
+                                if (!string.IsNullOrEmpty(_ActField) || !string.IsNullOrEmpty(_CmpField))
                                 {
                                   try
                                   {
-                                    if (itm[_ActField] != null)
+                                    if (!string.IsNullOrEmpty(_ActField) && itm[_ActField] != null)
                                     {
                                         if (trace)
                                         {
@@ -650,7 +652,7 @@ namespace RenlaNix
                                 if (!string.IsNullOrEmpty(_ItemName))
                                 {
                                     string itemName = "";
-                                    itemName = itm["Title"].ToString();
+                                    itemName = Convert.ToString(itm["Title"]);
                                     if (itemName.ToLower() == _ItemName.ToLower())
                                     {
                                         val5 = val;
@@ -735,7 +737,7 @@ namespace RenlaNix
                                     double vmax = v2;
                                     if (!string.IsNullOrEmpty(_CmpField))
                                     {
-                                        vmax = val7;
+                                        vmax = val3;
                                     }
                                     string color = "red";
                                     string hclr = "#cc0000";
@@ -815,7 +817,7 @@ namespace RenlaNix
                                         lit += "<div class='AEBGpanel'><div class='AEBGchart'><div class='percentage' data-percent='" + Math.Round(val5 / vmax * 100).ToString(CultureInfo.InvariantCulture) + "'><span class='AEBGvalue'></span>%</div>";
                                         if (!string.IsNullOrEmpty(_Caption))
                                         {
-                                            lit += "<div class='AEBGlabel'>" + _Caption + "</div>";
+                                            lit += "<div class='AEBGlabel'>" + HttpUtility.HtmlEncode(_Caption) + "</div>";
                                         }
                                         lit += "</div></div>";
                                         lit += "<script type='text/javascript'>";
@@ -845,7 +847,7 @@ namespace RenlaNix
                                         lit +="<div class=AEBGtile style='width:" + _ChartWidth + "px;height:" + _ChartWidth + "px;background:" + hclr + ";color:white;padding:6px'>";
                                         if (!string.IsNullOrEmpty(_Caption))
                                         {
-                                            lit+=_Caption;
+                                            lit+=HttpUtility.HtmlEncode(_Caption);
                                         }
                                         lit += "<p class=AEBGactual style='text-align:right;font:28pt Segoe UI;margin-top:10px;margin-right:10px'>" + val5 + "</p>";
                                         lit += "</div>";
@@ -932,7 +934,7 @@ namespace RenlaNix
                                         cap = cap.Replace("{reference}", string.Format("{0:" + format + "}", val3));
 
                                     }
-                                    lit += "<div class=AEBGcaption style='text-align:center; width:"+_ChartWidth+"px;"+HttpUtility.HtmlAttributeEncode(capstyle)+"'>" + cap+  "</div>";
+                                    lit += "<div class=AEBGcaption style='text-align:center; width:"+_ChartWidth+"px;"+HttpUtility.HtmlAttributeEncode(capstyle)+"'>" + HttpUtility.HtmlEncode(cap)+  "</div>";
                                 }
                                 if (!string.IsNullOrEmpty(link))
                                 {
@@ -951,6 +953,10 @@ namespace RenlaNix
                 else
                 {
                     lit = "Please configure the web part (no Sharepoint List defined)";
+                }
+                if (!string.IsNullOrEmpty(this._SiteName))
+                {
+                    oWeb.Dispose();
                 }
             }
             catch (Exception ex)

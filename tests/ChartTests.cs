@@ -4,7 +4,7 @@ namespace RenlaNix.Tests
 {
     // The root web's Sales list: Amount sums to 60 over three items (Beta: 25; the North view: 35),
     // Target to 80, the Currency column Price to 20, the Calculated column Score to 8; the team web's
-    // Sales list holds one item of Amount 7.
+    // Sales list holds one item of Amount 7 and an empty one.
     public class ChartTests
     {
         [Fact]
@@ -29,6 +29,7 @@ namespace RenlaNix.Tests
             string html = Site.Farm16.Render("KPI='Tile' ListName='Sales' ActField='Amount' RangeValues='50,55' ChartWidth='90' Caption='Sold'");
             Assert.Contains("<div class=AEBGtile style='width:90px;height:90px;background:#009940;color:white;padding:6px'>Sold<p class=AEBGactual", html);
             Assert.Contains("margin-right:10px'>60</p></div>", html);
+            Assert.Contains("padding:6px'>&lt;i&gt;Sold&lt;/i&gt;<p", Site.Farm16.Render("KPI='Tile' ListName='Sales' ActField='Amount' Caption='<i>Sold</i>'"));
         }
 
         [Fact]
@@ -39,6 +40,7 @@ namespace RenlaNix.Tests
                 { "ActField='Amount' ItemName='beta'", "chd=t:25&" },
                 { "ActField='Amount' ViewName='North'", "chd=t:35&" },
                 { "ActField='Amount' SiteName='team'", "chd=t:7&" },
+                { "ActField='Amount' SiteName='team' ItemName='delta'", "chd=t:7&" },
                 { "ActField='Amount' CmpField='Target'", "chm=r,cc0000,0,0.8," },
                 { "ActField='Price'", "chd=t:20&" },
                 { "ActField='Score'", "chd=t:8&" },

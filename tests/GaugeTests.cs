@@ -16,8 +16,9 @@ namespace RenlaNix.Tests
             Assert.Contains("lineWidth:9,", html);
             Assert.Contains("size:120,", html);
 
-            html = Site.Farm16.Render("KPI='Gauge' ListName='Sales' ActField='Amount' CmpField='Target'");
+            html = Site.Farm16.Render("KPI='Gauge' ListName='Sales' ActField='Amount' CmpField='Target' Caption='<i>Sold</i>'");
             Assert.Contains("<div class='percentage' data-percent='75'>", html);
+            Assert.Contains("<div class='AEBGlabel'>&lt;i&gt;Sold&lt;/i&gt;</div>", html);
         }
     }
 }

@@ -18,6 +18,7 @@ namespace RenlaNix.Tests
                 { "RangeValues='50,55' CmpField='Target'", "yellow" },
                 { "RangeValues='70,90' KPIReverse='true'", "green" },
                 { "RangeValues='50,60' KPIReverse='true'", "red" },
+                { "RangeValues='10,90' CmpField='Target' ItemName='beta'", "green" },
             };
             for (int i = 0; i < cases.GetLength(0); i++)
             {

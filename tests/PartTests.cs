@@ -12,6 +12,7 @@ namespace RenlaNix.Tests
         {
             Assert.Contains(">Sold 60.0 of 80.0</div>", Site.Farm16.Render(Sales + "CmpField='Target' Caption='Sold {actual} of {reference}|0.0'"));
             Assert.Contains(">60.00 {reference}</div>", Site.Farm16.Render(Sales + "Caption='{actual} {reference}'"));
+            Assert.Contains(">&lt;i&gt;60.00&lt;/i&gt;</div>", Site.Farm16.Render(Sales + "Caption='<i>{actual}</i>'"));
         }
 
         [Fact]

@@ -52,7 +52,7 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public class SPWeb
+    public class SPWeb : IDisposable
     {
         public Dictionary<string, SPList> Lists { get; } = new Dictionary<string, SPList>();
 
@@ -63,6 +63,9 @@ namespace Microsoft.SharePoint
                 Lists.Add((string)list.Attribute("name"), new SPList(list));
             }
         }
+
+        // A web opened with OpenWeb is the caller's to dispose; this one holds nothing to release.
+        public void Dispose() { }
     }
 
     public class SPList
