@@ -541,16 +541,16 @@ namespace RenlaNix
                         {
                             itmc = list.Items;
                         }
-                        double val = 0;
-                        double val2 = 0;
-                        double val3 = 0;
-                        double val4 = 0;
-                        double val5 = 0;
-                        double val6 = 0;
-                        double val7 = 0;
-                        double val8 = 0;
+                        double itemAct = 0;
+                        double itemRef = 0;
+                        double refVal = 0;
+                        double sumAct = 0;
+                        double actVal = 0;
+                        double maxAct = 0;
+                        double sumRef = 0;
+                        double maxRef = 0;
                         int cnt = 0;
-                        bool bLimits = true;
+                        bool bColumnsFound = true;
                         bool bNamedItem = false;
                         string format = System.Configuration.ConfigurationSettings.AppSettings["AEBG_NumberFormat"];
                         if (string.IsNullOrEmpty(format))
@@ -560,20 +560,20 @@ namespace RenlaNix
                         if (!string.IsNullOrEmpty(_ActField) && !list.Fields.ContainsField(_ActField))
                         {
                             lit += "<p>Actual Data List column not specified or not found:" + HttpUtility.HtmlEncode(_ActField) + "</p>";
-                            bLimits = false;
+                            bColumnsFound = false;
                         }
                         if (!string.IsNullOrEmpty(_CmpField) && !list.Fields.ContainsField(_CmpField))
                         {
                             lit += "<p>Reference Data List column not specified or not found:" + HttpUtility.HtmlEncode(_CmpField) + "</p>";
-                            bLimits = false;
+                            bColumnsFound = false;
                         }
-                        if (bLimits)
+                        if (bColumnsFound)
                         {
                             foreach (SPListItem itm in itmc)
                             {
                                 cnt++;
-                                val = 0;
-                                val2 = 0;
+                                itemAct = 0;
+                                itemRef = 0;
                                 if (!string.IsNullOrEmpty(_ActField) || !string.IsNullOrEmpty(_CmpField))
                                 {
                                   try
@@ -593,23 +593,23 @@ namespace RenlaNix
                                         {
                                            
                                             s = s.Remove(0, (s.IndexOf("#") + 1));
-                                            val = Convert.ToDouble(s, CultureInfo.InvariantCulture);
+                                            itemAct = Convert.ToDouble(s, CultureInfo.InvariantCulture);
 
                                         }
                                         else if (s.Contains(";#"))
                                         {
                                             s = s.Remove(0, (s.IndexOf("#") + 1));
-                                            val = Convert.ToDouble(s, CultureInfo.InvariantCulture);
+                                            itemAct = Convert.ToDouble(s, CultureInfo.InvariantCulture);
                                         }
                                         else
                                         {
-                                            val = (double)itm[_ActField];
+                                            itemAct = (double)itm[_ActField];
                                         }
-                                        if (val > val6)
+                                        if (itemAct > maxAct)
                                         {
-                                            val6 = val;
+                                            maxAct = itemAct;
                                         }
-                                        val4 += val;
+                                        sumAct += itemAct;
                                     }
                                     if (!string.IsNullOrEmpty(_CmpField) && (itm[_CmpField] != null))
                                     {
@@ -625,19 +625,19 @@ namespace RenlaNix
                                         if (itm.Fields[_CmpField].Type == SPFieldType.Currency)
                                         {
                                                                                  s = s.Remove(0, (s.IndexOf("#") + 1));
-                                                val2 = Convert.ToDouble(s, CultureInfo.InvariantCulture);
+                                                itemRef = Convert.ToDouble(s, CultureInfo.InvariantCulture);
 
                                         }
                                         else
                                         {
-                                            val2 = (double)itm[_CmpField];
+                                            itemRef = (double)itm[_CmpField];
                                         }
-                                        if (val2 > val8)
+                                        if (itemRef > maxRef)
                                         {
-                                            val8 = val2;
+                                            maxRef = itemRef;
                                         }
                                             
-                                        val7 += val2;
+                                        sumRef += itemRef;
                                     }
                                   }
                                   catch (Exception ex)
@@ -655,36 +655,36 @@ namespace RenlaNix
                                     itemName = Convert.ToString(itm["Title"]);
                                     if (itemName.ToLower() == _ItemName.ToLower())
                                     {
-                                        val5 = val;
-                                        val3 = val2;
+                                        actVal = itemAct;
+                                        refVal = itemRef;
                                         bNamedItem = true;
                                     }
                                 }
                             }
                             if (string.IsNullOrEmpty(_ActField))
                             {
-                                val4 = cnt;
+                                sumAct = cnt;
                             }
                             if ((lit == "") || trace)
                             {
                                 if (trace)
                                 {
                                     dmp += "count=" + cnt.ToString() + "<br />";
-                                    dmp += "SumAct=" + val4.ToString() + "<br />";
-                                    dmp += "MaxAct=" + val6.ToString() + "<br />";
-                                    dmp += "SumRef=" + val7.ToString() + "<br />";
-                                        dmp += "MaxRef=" + val8.ToString() + "<br />";
+                                    dmp += "SumAct=" + sumAct.ToString() + "<br />";
+                                    dmp += "MaxAct=" + maxAct.ToString() + "<br />";
+                                    dmp += "SumRef=" + sumRef.ToString() + "<br />";
+                                        dmp += "MaxRef=" + maxRef.ToString() + "<br />";
 
                                 }
                                 if (!bNamedItem)
                                 {
-                                    val5 = val4;
-                                    val3 = val7;
+                                    actVal = sumAct;
+                                    refVal = sumRef;
                                 }
                                 if (trace)
                                 {
-                                    dmp += "ActVal=" + val5.ToString() + "<br />";
-                                    dmp += "RefVal=" + val3.ToString() + "<br />";
+                                    dmp += "ActVal=" + actVal.ToString() + "<br />";
+                                    dmp += "RefVal=" + refVal.ToString() + "<br />";
                                 }
                                 if (!trace)
                                 {
@@ -737,7 +737,7 @@ namespace RenlaNix
                                     double vmax = v2;
                                     if (!string.IsNullOrEmpty(_CmpField))
                                     {
-                                        vmax = val3;
+                                        vmax = refVal;
                                     }
                                     string color = "red";
                                     string hclr = "#cc0000";
@@ -746,12 +746,12 @@ namespace RenlaNix
                                         color = "green";
                                         hclr = "#009940";
                                     }
-                                    if (val5 >= v1)
+                                    if (actVal >= v1)
                                     {
                                         color = "yellow";
                                         hclr = "#dd9900";
                                     }
-                                    if (val5 >= vmax)
+                                    if (actVal >= vmax)
                                     {
                                         color = "green";
                                         hclr = "#009940";
@@ -807,14 +807,14 @@ namespace RenlaNix
                                         {
                                             string[] s1 = ss.Split(';');
                                             lit += "<table><tr><td class=AEBGgoal>" + s1[0] + ":</td><td class=AEBGgoalvalue align=right>" + string.Format("{0:" + format + "}", vmax) + "</td></tr>";
-                                            lit += "<tr><td class=AEBGactual style='font-size:10pt'>" + s1[1] + ":</td><td class=AEBGactualvalue align=right><span style='font-size:10pt;color:" + hclr + "'><strong>" + string.Format("{0:" + format + "}", val5) + "</strong></span></td></tr></table>";
+                                            lit += "<tr><td class=AEBGactual style='font-size:10pt'>" + s1[1] + ":</td><td class=AEBGactualvalue align=right><span style='font-size:10pt;color:" + hclr + "'><strong>" + string.Format("{0:" + format + "}", actVal) + "</strong></span></td></tr></table>";
                                         }
                                         lit += "</td></tr></table>";
 
                                     }
                                     else if (_KPI == KPITypes.Gauge)
                                     {
-                                        lit += "<div class='AEBGpanel'><div class='AEBGchart'><div class='percentage' data-percent='" + Math.Round(val5 / vmax * 100).ToString(CultureInfo.InvariantCulture) + "'><span class='AEBGvalue'></span>%</div>";
+                                        lit += "<div class='AEBGpanel'><div class='AEBGchart'><div class='percentage' data-percent='" + Math.Round(actVal / vmax * 100).ToString(CultureInfo.InvariantCulture) + "'><span class='AEBGvalue'></span>%</div>";
                                         if (!string.IsNullOrEmpty(_Caption))
                                         {
                                             lit += "<div class='AEBGlabel'>" + HttpUtility.HtmlEncode(_Caption) + "</div>";
@@ -849,7 +849,7 @@ namespace RenlaNix
                                         {
                                             lit+=HttpUtility.HtmlEncode(_Caption);
                                         }
-                                        lit += "<p class=AEBGactual style='text-align:right;font:28pt Segoe UI;margin-top:10px;margin-right:10px'>" + val5 + "</p>";
+                                        lit += "<p class=AEBGactual style='text-align:right;font:28pt Segoe UI;margin-top:10px;margin-right:10px'>" + actVal + "</p>";
                                         lit += "</div>";
                                     }
                                 }
@@ -872,7 +872,7 @@ namespace RenlaNix
                                         url += "&chxt=x"; //show X axis labels
                                     }
                                     url += ps;
-                                    url += "&chd=t:" + val5.ToString(new CultureInfo("en-US"));
+                                    url += "&chd=t:" + actVal.ToString(new CultureInfo("en-US"));
 
                                     //axis min,max values
                                     url += "&chds=0," + v3.ToString(new CultureInfo("en-US"));
@@ -883,12 +883,12 @@ namespace RenlaNix
                                     url += "&chbh=" + _BarWidth + ",2,15";
                                     url += "&chm=";
                                     //ref value
-                                    if (val3 != 0)
+                                    if (refVal != 0)
                                     {
-                                        double refPos = val3 / v3;
-                                        double s2 = refPos + 0.005f;
+                                        double refPos = refVal / v3;
+                                        double refEnd = refPos + 0.005f;
                                         string clr2 = _RefColor;
-                                        url += "r," + clr2 + ",0," + refPos.ToString(new CultureInfo("en-US")) + "," + s2.ToString(new CultureInfo("en-US")) + ",1|";
+                                        url += "r," + clr2 + ",0," + refPos.ToString(new CultureInfo("en-US")) + "," + refEnd.ToString(new CultureInfo("en-US")) + ",1|";
                                     }
                                 
                                     //gauge ranges
@@ -928,10 +928,10 @@ namespace RenlaNix
                                         format = cap.Substring(n + 1);
                                         cap = cap.Substring(0, n);
                                     }
-                                    cap = cap.Replace("{actual}", string.Format("{0:" + format + "}", val5));
-                                    if (val3 != 0)
+                                    cap = cap.Replace("{actual}", string.Format("{0:" + format + "}", actVal));
+                                    if (refVal != 0)
                                     {
-                                        cap = cap.Replace("{reference}", string.Format("{0:" + format + "}", val3));
+                                        cap = cap.Replace("{reference}", string.Format("{0:" + format + "}", refVal));
 
                                     }
                                     lit += "<div class=AEBGcaption style='text-align:center; width:"+_ChartWidth+"px;"+HttpUtility.HtmlAttributeEncode(capstyle)+"'>" + HttpUtility.HtmlEncode(cap)+  "</div>";
