@@ -651,8 +651,7 @@ namespace RenlaNix
                                 }
                                 if (!string.IsNullOrEmpty(_ItemName))
                                 {
-                                    string itemName = "";
-                                    itemName = Convert.ToString(itm["Title"]);
+                                    string itemName = Convert.ToString(itm["Title"]);
                                     if (itemName.ToLower() == _ItemName.ToLower())
                                     {
                                         actVal = itemAct;
@@ -856,7 +855,6 @@ namespace RenlaNix
                                 else
                                 {
                                     string ut = "40";
-                                    string ps = "";
                                     string url = "";
                                     if (_KPI == KPITypes.BulletGraph_vertical)
                                     {
@@ -871,7 +869,6 @@ namespace RenlaNix
                                         url += "&cht=bhs";
                                         url += "&chxt=x"; //show X axis labels
                                     }
-                                    url += ps;
                                     url += "&chd=t:" + actVal.ToString(new CultureInfo("en-US"));
 
                                     //axis min,max values
@@ -887,8 +884,7 @@ namespace RenlaNix
                                     {
                                         double refPos = refVal / v3;
                                         double refEnd = refPos + 0.005f;
-                                        string clr2 = _RefColor;
-                                        url += "r," + clr2 + ",0," + refPos.ToString(new CultureInfo("en-US")) + "," + refEnd.ToString(new CultureInfo("en-US")) + ",1|";
+                                        url += "r," + _RefColor + ",0," + refPos.ToString(new CultureInfo("en-US")) + "," + refEnd.ToString(new CultureInfo("en-US")) + ",1|";
                                     }
                                 
                                     //gauge ranges
